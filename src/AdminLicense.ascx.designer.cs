@@ -1,0 +1,7 @@
+namespace GalmeZa
+{
+    public partial class AdminLicense
+    {
+        protected global::System.Web.UI.WebControls.Label lblHeader;
+    }
+}

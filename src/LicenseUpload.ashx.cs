@@ -1,0 +1,54 @@
+using System.IO;
+using System.Web;
+using System.Web.Services;
+using GalmeZa.BLL.License;
+using GalmeZa.Data;
+
+namespace GalmeZa
+{
+    /// <summary>
+    /// Summary description for LicenseUpload
+    /// </summary>
+    public class LicenseUpload : IHttpHandler
+    {
+
+        public void ProcessRequest(HttpContext context)
+        {
+
+            if (context.Request.Files.Count > 0)
+            {
+                string safeLicenseFileName;
+                var files = context.Request.Files;
+                var portalId = context.Request.Form["portalId"];
+                for (var i = 0; i < files.Count; i++)
+                {
+                    using (var stream = files[i].InputStream)
+                    {
+                        using (StreamReader reader = new StreamReader(stream))
+                        {
+                            var xmlLicense = reader.ReadToEnd();
+                            if (LicenseManager.InstallXmlLicense(xmlLicense, out safeLicenseFileName))
+                            {
+                                LicenseManager.AttachLicenseToModule(int.Parse(portalId),
+                                    GDPRCookieConsentLicense.GetFirstAvailableLicense().Id, out safeLicenseFileName);
+                            }
+                        }
+                    }
+                }
+
+                context.Response.ContentType = "text/plain";
+                context.Response.Write("File/s uploaded successfully!");
+            }
+
+
+        }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}
