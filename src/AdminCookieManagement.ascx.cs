@@ -1,8 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DotNetNuke.Services.Exceptions;
-using DotNetNuke.UI.Utilities;
 using GalmeZa.BLL;
 using GalmeZa.BLL.DTO;
 using GalmeZa.Data;

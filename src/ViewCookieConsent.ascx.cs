@@ -4,7 +4,6 @@ using System.Dynamic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using DotNetNuke.Services.Localization;
-using DotNetNuke.Web.Razor;
 using DotNetNuke.Common;
 using DotNetNuke.Security;
 using DotNetNuke.Entities.Modules;

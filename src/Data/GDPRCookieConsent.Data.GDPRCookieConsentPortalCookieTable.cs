@@ -1,5 +1,4 @@
 using System;
-using GalmeZa.External.SubSonic.SqlGeneration.Schema;
 using GalmeZa.External.SubSonic.DataProviders;
 using GalmeZa.External.SubSonic.Schema;
 using System.Data;

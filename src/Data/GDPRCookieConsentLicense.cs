@@ -11,7 +11,6 @@ using GalmeZa.External.SubSonic.Extensions;
 using GalmeZa.External.SubSonic.Repository;
 using GalmeZa.External.SubSonic.Schema;
 using DotNetNuke.Common.Utilities;
-using GalmeZa.Models;
 using GalmeZa.BLL.License;
 using static GalmeZa.BLL.License.LicenseManager;
 
@@ -584,7 +583,7 @@ namespace GalmeZa.Data
         {
             GDPRCookieConsentLicense license = new GDPRCookieConsentLicense()
             {
-                LicenseType = (int)LicenseTypes.ProLicense,
+                LicenseType = (int)LicenseManager.LicenseType.TrialLicense,
                 SerialNumber = Guid.NewGuid().ToString(),
                 LicenseExpiry = DateTime.Now.AddDays(14),
                 AddOnName = null,
