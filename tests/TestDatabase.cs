@@ -23,6 +23,8 @@ namespace GalmeZa.Tests
         private static DbDataProvider CreateDatabase()
         {
             var file = Path.Combine(Path.GetTempPath(), "galmeza-tests-" + Guid.NewGuid() + ".db");
+            // Read the configuration before System.Web's configuration system takes over (Mono).
+            DotNetNuke.Entities.Users.UserController.GetUserByName(0, "admin");
             var provider = (DbDataProvider)ProviderFactory.GetProvider("Data Source=" + file, "Mono.Data.Sqlite");
             SiteSqlServerDB.DefaultDataProvider = provider;
             Execute(provider, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DesktopModules", "GalmeZa", "Schema", "GalmeZa.SQLite.sql")));
@@ -49,6 +51,7 @@ namespace GalmeZa.Tests
         /// <summary>A request by the user (null: anonymous) carrying the cookie header.</summary>
         protected static HttpContext Request(string user, string cookieHeader = null)
         {
+            HttpContext.Current = null; // HttpCookie reads web configuration while a context is set (Mono)
             var context = new HttpContext(new HttpRequest("", "http://localhost/DesktopModules/GalmeZa/Service.asmx", ""), new HttpResponse(new StringWriter()));
             if (cookieHeader != null)
             {

@@ -113,20 +113,41 @@ namespace GalmeZa.BLL
             /// attribute out when it is the attribute's only value.
             /// </summary>
             public void WriteAttribute(string name, Tuple<string, int> prefix, Tuple<string, int> suffix,
-                params Tuple<Tuple<string, int>, Tuple<object, int>, bool>[] values)
+                params AttributeValue[] values)
             {
-                if (values.Length == 1 && (values[0].Item2.Item1 == null || false.Equals(values[0].Item2.Item1)))
+                if (values.Length == 1 && (values[0].Value == null || false.Equals(values[0].Value)))
                     return;
                 Output.Append(prefix.Item1);
                 foreach (var value in values)
                 {
-                    Output.Append(value.Item1.Item1);
-                    if (value.Item3)
-                        Output.Append(value.Item2.Item1);
+                    Output.Append(value.Prefix);
+                    if (value.IsLiteral)
+                        Output.Append(value.Value);
                     else
-                        Write(value.Item2.Item1);
+                        Write(value.Value);
                 }
                 Output.Append(suffix.Item1);
+            }
+        }
+
+        /// <summary>
+        /// One part of an attribute's value as Razor's generated code passes it: the text before
+        /// it, the value, and whether the value is literal text.
+        /// </summary>
+        public class AttributeValue
+        {
+            public string Prefix;
+            public object Value;
+            public bool IsLiteral;
+
+            public static implicit operator AttributeValue(Tuple<Tuple<string, int>, Tuple<object, int>, bool> value)
+            {
+                return new AttributeValue { Prefix = value.Item1.Item1, Value = value.Item2.Item1, IsLiteral = value.Item3 };
+            }
+
+            public static implicit operator AttributeValue(Tuple<Tuple<string, int>, Tuple<string, int>, bool> value)
+            {
+                return new AttributeValue { Prefix = value.Item1.Item1, Value = value.Item2.Item1, IsLiteral = value.Item3 };
             }
         }
     }

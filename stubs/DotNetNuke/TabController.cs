@@ -1,6 +1,7 @@
 // Stand-in for the DotNetNuke host: the portal's pages and users, read from the host's
 // web.config appSettings: "DotNetNuke.Tabs" = "1=Home;2=Cookie policy" and
-// "DotNetNuke.Users" = "admin=Administrators,Registered Users;visitor=Registered Users".
+// "DotNetNuke.Users" = "admin=Administrators,Registered Users;visitor=Registered Users",
+// read once, as a web.config change restarts the application.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -20,9 +21,11 @@ namespace DotNetNuke.Entities.Tabs
 
     public class TabController
     {
+        private static readonly string Tabs = ConfigurationManager.AppSettings["DotNetNuke.Tabs"] ?? "";
+
         public static List<TabInfo> GetPortalTabs(int portalId, int excludeTabId, bool includeNoneSpecified, bool includeHidden)
         {
-            return (ConfigurationManager.AppSettings["DotNetNuke.Tabs"] ?? "")
+            return Tabs
                 .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(entry => entry.Split(new[] { '=' }, 2))
                 .Select(pair => new TabInfo { TabID = int.Parse(pair[0].Trim()), TabName = pair[1].Trim(), PortalID = portalId })
@@ -48,10 +51,12 @@ namespace DotNetNuke.Entities.Users
 
     public class UserController
     {
+        private static readonly string Users = ConfigurationManager.AppSettings["DotNetNuke.Users"] ?? "";
+
         /// <summary>The configured user of that name, or null.</summary>
         public static UserInfo GetUserByName(int portalId, string username)
         {
-            return (ConfigurationManager.AppSettings["DotNetNuke.Users"] ?? "")
+            return Users
                 .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(entry => entry.Split(new[] { '=' }, 2))
                 .Where(pair => string.Equals(pair[0].Trim(), username, StringComparison.OrdinalIgnoreCase))
