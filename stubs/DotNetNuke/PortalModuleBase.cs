@@ -1,9 +1,12 @@
 // Stand-in for the DotNetNuke host: the module base class, module info and actions that the
 // module's controls use. The host page (example/Default.aspx) sets ModuleConfiguration.
+using System;
 using System.IO;
 using System.Web.UI;
+using System.Web.UI.WebControls;
 using DotNetNuke.Common;
 using DotNetNuke.Entities.Modules.Actions;
+using DotNetNuke.Services.Localization;
 
 namespace DotNetNuke.Entities.Modules
 {
@@ -49,6 +52,37 @@ namespace DotNetNuke.Entities.Modules
         {
             _nextActionId++;
             return _nextActionId;
+        }
+
+        /// <summary>
+        /// As DNN does, gives each child control with a resourcekey attribute its text (a
+        /// validator its error message) from the control's resource file, before Page_Load.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            LocalizeControls(this);
+            base.OnLoad(e);
+        }
+
+        private void LocalizeControls(Control parent)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                var webControl = control as WebControl;
+                var key = webControl == null ? null : webControl.Attributes["resourcekey"];
+                if (key != null)
+                {
+                    webControl.Attributes.Remove("resourcekey");
+                    var validator = control as BaseValidator;
+                    var text = control.GetType().GetProperty("Text");
+                    if (validator != null)
+                        validator.ErrorMessage = Localization.GetString(key + ".ErrorMessage", LocalResourceFile);
+                    else if (text != null)
+                        text.SetValue(control, Localization.GetString(key, LocalResourceFile), null);
+                }
+                if (!(control is PortalModuleBase))
+                    LocalizeControls(control);
+            }
         }
     }
 }
