@@ -16,7 +16,7 @@ namespace GalmeZa.Tests
     /// Base of the tests that use the database: one SQLite file made from the module's schema,
     /// emptied (and the cache cleared) before each test.
     /// </summary>
-    public abstract class DatabaseTest
+    public abstract class DatabaseTest : IDisposable
     {
         private static readonly DbDataProvider Provider = CreateDatabase();
 
@@ -46,6 +46,11 @@ namespace GalmeZa.Tests
         {
             Execute(Provider, "DELETE FROM GalmeZaPortalCookie; DELETE FROM GalmeZaPortalSetting; DELETE FROM GalmeZaLicense; DELETE FROM GalmeZaInstance;");
             DataCache.ClearCache();
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
         }
 
         /// <summary>A request by the user (null: anonymous) carrying the cookie header.</summary>

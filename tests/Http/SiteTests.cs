@@ -97,6 +97,10 @@ namespace GalmeZa.Tests.Http
                 var previous = SiteSqlServerDB.DefaultDataProvider;
                 var db = Path.Combine(site, "App_Data", "site.db");
                 SiteSqlServerDB.DefaultDataProvider = ProviderFactory.GetProvider("Data Source=" + db, "Mono.Data.Sqlite");
+                // Once System.Web has taken over this process's configuration (Mono), the table
+                // classes can't read DNN's provider section: the tables already read are reused.
+                if (previous != null)
+                    foreach (var table in previous.Schema.Tables) SiteSqlServerDB.DefaultDataProvider.Schema.Tables.Add(table);
                 try
                 {
                     var provider = (DbDataProvider)SiteSqlServerDB.DefaultDataProvider;
