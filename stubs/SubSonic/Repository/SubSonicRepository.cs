@@ -13,11 +13,12 @@ using GalmeZa.External.SubSonic.Schema;
 
 namespace GalmeZa.External.SubSonic.Repository
 {
-    public class SubSonicRepository<T> : IRepository<T> where T : class, new()
+    /// <summary>What both repositories share: the overloads, paging, search and deletes by key.</summary>
+    public abstract class RepositoryBase<T> : IRepository<T> where T : class, new()
     {
-        private readonly IDataProvider _provider;
+        protected readonly IDataProvider _provider;
 
-        public SubSonicRepository(IQuerySurface db)
+        protected RepositoryBase(IQuerySurface db)
         {
             _provider = db.Provider;
         }
@@ -27,15 +28,18 @@ namespace GalmeZa.External.SubSonic.Repository
             return _provider.FindTable(typeof(T).Name);
         }
 
-        private object KeyOf(T item)
+        protected object KeyOf(T item)
         {
             return typeof(T).GetProperty(GetTable().PrimaryKey.Name).GetValue(item, null);
         }
 
-        public IQueryable<T> GetAll()
-        {
-            return new Query<T>(new DbQueryProvider(_provider));
-        }
+        public abstract IQueryable<T> GetAll();
+        public abstract object Add(T item, IDataProvider provider);
+        public abstract int Update(T item, IDataProvider provider);
+        public abstract int Delete(object key, IDataProvider provider);
+        public abstract T GetByKey(object key);
+        public abstract bool Load<T2>(T2 item, Expression<Func<T2, bool>> expression) where T2 : class, new();
+        public abstract bool Load<T2>(T2 item, string column, object value) where T2 : class, new();
 
         public PagedList<T> GetPaged<TKey>(Func<T, TKey> orderBy, int pageIndex, int pageSize)
         {
@@ -74,23 +78,6 @@ namespace GalmeZa.External.SubSonic.Repository
             return Add(item, _provider);
         }
 
-        /// <summary>Inserts the item, sets its new key on it and returns the key.</summary>
-        public object Add(T item, IDataProvider provider)
-        {
-            var table = GetTable();
-            var cmd = item.ToInsertQuery(provider).GetCommand();
-            if (!table.PrimaryKey.AutoIncrement)
-            {
-                provider.ExecuteQuery(cmd);
-                return KeyOf(item);
-            }
-            cmd.CommandSql += provider.Client == DataClient.SQLite ? "; SELECT last_insert_rowid()" : "; SELECT SCOPE_IDENTITY()";
-            var key = provider.ExecuteScalar(cmd);
-            var property = typeof(T).GetProperty(table.PrimaryKey.Name);
-            property.SetValue(item, key.ChangeTypeTo(property.PropertyType), null);
-            return key;
-        }
-
         public void Add(IEnumerable<T> items)
         {
             Add(items, _provider);
@@ -106,11 +93,6 @@ namespace GalmeZa.External.SubSonic.Repository
             return Update(item, _provider);
         }
 
-        public int Update(T item, IDataProvider provider)
-        {
-            return item.ToUpdateQuery(provider).Execute();
-        }
-
         public int Update(IEnumerable<T> items)
         {
             return Update(items, _provider);
@@ -123,22 +105,17 @@ namespace GalmeZa.External.SubSonic.Repository
 
         public int Delete(T item)
         {
-            return Delete(item, _provider);
+            return Delete(KeyOf(item), _provider);
         }
 
         public int Delete(T item, IDataProvider provider)
         {
-            return item.ToDeleteQuery(provider).Execute();
+            return Delete(KeyOf(item), provider);
         }
 
         public int Delete(object key)
         {
             return Delete(key, _provider);
-        }
-
-        public int Delete(object key, IDataProvider provider)
-        {
-            return new Delete<T>(provider).From<T>().Where(GetTable().PrimaryKey.Name, key).Execute();
         }
 
         public int DeleteMany(Expression<Func<T, bool>> expression)
@@ -158,17 +135,56 @@ namespace GalmeZa.External.SubSonic.Repository
 
         public int Delete(IEnumerable<T> items, IDataProvider provider)
         {
-            return items.Sum(item => Delete(KeyOf(item), provider));
+            return items.ToList().Sum(item => Delete(KeyOf(item), provider));
+        }
+    }
+
+    public class SubSonicRepository<T> : RepositoryBase<T> where T : class, new()
+    {
+        public SubSonicRepository(IQuerySurface db) : base(db)
+        {
         }
 
-        public T GetByKey(object key)
+        public override IQueryable<T> GetAll()
+        {
+            return new Query<T>(new DbQueryProvider(_provider));
+        }
+
+        /// <summary>Inserts the item, sets its new key on it and returns the key.</summary>
+        public override object Add(T item, IDataProvider provider)
+        {
+            var table = GetTable();
+            var cmd = item.ToInsertQuery(provider).GetCommand();
+            if (!table.PrimaryKey.AutoIncrement)
+            {
+                provider.ExecuteQuery(cmd);
+                return KeyOf(item);
+            }
+            cmd.CommandSql += provider.Client == DataClient.SQLite ? "; SELECT last_insert_rowid()" : "; SELECT SCOPE_IDENTITY()";
+            var key = provider.ExecuteScalar(cmd);
+            var property = typeof(T).GetProperty(table.PrimaryKey.Name);
+            property.SetValue(item, key.ChangeTypeTo(property.PropertyType), null);
+            return key;
+        }
+
+        public override int Update(T item, IDataProvider provider)
+        {
+            return item.ToUpdateQuery(provider).Execute();
+        }
+
+        public override int Delete(object key, IDataProvider provider)
+        {
+            return new Delete<T>(provider).From<T>().Where(GetTable().PrimaryKey.Name, key).Execute();
+        }
+
+        public override T GetByKey(object key)
         {
             var item = new T();
             return Load(item, GetTable().PrimaryKey.Name, key) ? item : null;
         }
 
         /// <summary>Loads the first row that matches into the item; false when none does.</summary>
-        public bool Load<T2>(T2 item, Expression<Func<T2, bool>> expression) where T2 : class, new()
+        public override bool Load<T2>(T2 item, Expression<Func<T2, bool>> expression)
         {
             var match = expression.Compile();
             using (var rdr = new Select(_provider).From<T2>().ExecuteReader())
@@ -185,7 +201,7 @@ namespace GalmeZa.External.SubSonic.Repository
             return false;
         }
 
-        public bool Load<T2>(T2 item, string column, object value) where T2 : class, new()
+        public override bool Load<T2>(T2 item, string column, object value)
         {
             using (var rdr = new Select(_provider).From<T2>().Where(column, value).ExecuteReader())
             {
@@ -196,24 +212,12 @@ namespace GalmeZa.External.SubSonic.Repository
         }
     }
 
-    public class TestRepository<T> : IRepository<T> where T : class, new()
+    public class TestRepository<T> : RepositoryBase<T> where T : class, new()
     {
         public List<T> _items = new List<T>();
-        private readonly IDataProvider _provider;
 
-        public TestRepository(IQuerySurface db)
+        public TestRepository(IQuerySurface db) : base(db)
         {
-            _provider = db.Provider;
-        }
-
-        public ITable GetTable()
-        {
-            return _provider.FindTable(typeof(T).Name);
-        }
-
-        private object KeyOf(T item)
-        {
-            return typeof(T).GetProperty(GetTable().PrimaryKey.Name).GetValue(item, null);
         }
 
         private static void Copy(object from, object to)
@@ -222,49 +226,19 @@ namespace GalmeZa.External.SubSonic.Repository
                 p.SetValue(to, p.GetValue(from, null), null);
         }
 
-        public IQueryable<T> GetAll()
+        private bool HasKey(T item, object key)
+        {
+            var itemKey = KeyOf(item);
+            return Equals(itemKey, key.ChangeTypeTo(itemKey.GetType()));
+        }
+
+        public override IQueryable<T> GetAll()
         {
             return _items.AsQueryable();
         }
 
-        public PagedList<T> GetPaged<TKey>(Func<T, TKey> orderBy, int pageIndex, int pageSize)
-        {
-            return new PagedList<T>(_items.OrderBy(orderBy).AsQueryable(), pageIndex, pageSize);
-        }
-
-        public PagedList<T> GetPaged(int pageIndex, int pageSize)
-        {
-            return GetPaged(GetTable().PrimaryKey.Name, pageIndex, pageSize);
-        }
-
-        public PagedList<T> GetPaged(string sortBy, int pageIndex, int pageSize)
-        {
-            var property = typeof(T).GetProperty(sortBy);
-            return GetPaged(x => property.GetValue(x, null), pageIndex, pageSize);
-        }
-
-        public IList<T> Search(string column, string value)
-        {
-            var property = typeof(T).GetProperty(column);
-            return _items.Where(x =>
-            {
-                var v = property.GetValue(x, null);
-                return v != null && v.ToString().IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
-            }).ToList();
-        }
-
-        public IQueryable<T> Find(Expression<Func<T, bool>> expression)
-        {
-            return _items.AsQueryable().Where(expression);
-        }
-
-        public object Add(T item)
-        {
-            return Add(item, _provider);
-        }
-
         /// <summary>Adds the item; an auto-increment key of 0 becomes the highest key plus one.</summary>
-        public object Add(T item, IDataProvider provider)
+        public override object Add(T item, IDataProvider provider)
         {
             var pk = GetTable().PrimaryKey;
             var property = typeof(T).GetProperty(pk.Name);
@@ -277,23 +251,8 @@ namespace GalmeZa.External.SubSonic.Repository
             return KeyOf(item);
         }
 
-        public void Add(IEnumerable<T> items)
-        {
-            Add(items, _provider);
-        }
-
-        public void Add(IEnumerable<T> items, IDataProvider provider)
-        {
-            foreach (var item in items) Add(item, provider);
-        }
-
-        public int Update(T item)
-        {
-            return Update(item, _provider);
-        }
-
         /// <summary>Replaces the values of the stored item with the same key.</summary>
-        public int Update(T item, IDataProvider provider)
+        public override int Update(T item, IDataProvider provider)
         {
             var stored = GetByKey(KeyOf(item));
             if (stored == null) return 0;
@@ -301,62 +260,17 @@ namespace GalmeZa.External.SubSonic.Repository
             return 1;
         }
 
-        public int Update(IEnumerable<T> items)
+        public override int Delete(object key, IDataProvider provider)
         {
-            return Update(items, _provider);
+            return _items.RemoveAll(x => HasKey(x, key));
         }
 
-        public int Update(IEnumerable<T> items, IDataProvider provider)
+        public override T GetByKey(object key)
         {
-            return items.Sum(item => Update(item, provider));
+            return _items.FirstOrDefault(x => HasKey(x, key));
         }
 
-        public int Delete(T item)
-        {
-            return Delete(KeyOf(item));
-        }
-
-        public int Delete(T item, IDataProvider provider)
-        {
-            return Delete(KeyOf(item));
-        }
-
-        public int Delete(object key)
-        {
-            return _items.RemoveAll(x => Equals(KeyOf(x), key.ChangeTypeTo(KeyOf(x).GetType())));
-        }
-
-        public int Delete(object key, IDataProvider provider)
-        {
-            return Delete(key);
-        }
-
-        public int DeleteMany(Expression<Func<T, bool>> expression)
-        {
-            return _items.RemoveAll(new Predicate<T>(expression.Compile()));
-        }
-
-        public int DeleteMany(Expression<Func<T, bool>> expression, IDataProvider provider)
-        {
-            return DeleteMany(expression);
-        }
-
-        public int Delete(IEnumerable<T> items)
-        {
-            return items.ToList().Sum(item => Delete(item));
-        }
-
-        public int Delete(IEnumerable<T> items, IDataProvider provider)
-        {
-            return Delete(items);
-        }
-
-        public T GetByKey(object key)
-        {
-            return _items.FirstOrDefault(x => Equals(KeyOf(x), key.ChangeTypeTo(KeyOf(x).GetType())));
-        }
-
-        public bool Load<T2>(T2 item, Expression<Func<T2, bool>> expression) where T2 : class, new()
+        public override bool Load<T2>(T2 item, Expression<Func<T2, bool>> expression)
         {
             var found = _items.OfType<T2>().FirstOrDefault(expression.Compile());
             if (found == null) return false;
@@ -364,7 +278,7 @@ namespace GalmeZa.External.SubSonic.Repository
             return true;
         }
 
-        public bool Load<T2>(T2 item, string column, object value) where T2 : class, new()
+        public override bool Load<T2>(T2 item, string column, object value)
         {
             var property = typeof(T2).GetProperty(column);
             var found = _items.OfType<T2>().FirstOrDefault(x => Equals(property.GetValue(x, null), value.ChangeTypeTo(property.PropertyType)));
