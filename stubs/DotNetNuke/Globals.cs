@@ -44,7 +44,7 @@ namespace DotNetNuke.Framework.JavaScriptLibraries
     {
         /// <summary>
         /// Records the library for the current request (HttpContext.Items["JavaScriptLibraries"]);
-        /// the host page lists what was requested.
+        /// no copy of a library is served.
         /// </summary>
         public static void RequestRegistration(string libraryName)
         {
