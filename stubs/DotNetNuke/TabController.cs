@@ -9,6 +9,19 @@ using System.Linq;
 
 namespace DotNetNuke.Entities.Tabs
 {
+    /// <summary>The host's "name=value;name=value" appSettings, read and split once.</summary>
+    internal static class HostSettings
+    {
+        public static KeyValuePair<string, string>[] Pairs(string key)
+        {
+            return (ConfigurationManager.AppSettings[key] ?? "")
+                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(entry => entry.Split(new[] { '=' }, 2))
+                .Select(pair => new KeyValuePair<string, string>(pair[0].Trim(), pair[1].Trim()))
+                .ToArray();
+        }
+    }
+
     public class TabInfo
     {
         public int TabID { get; set; }
@@ -21,14 +34,12 @@ namespace DotNetNuke.Entities.Tabs
 
     public class TabController
     {
-        private static readonly string Tabs = ConfigurationManager.AppSettings["DotNetNuke.Tabs"] ?? "";
+        private static readonly KeyValuePair<string, string>[] Tabs = HostSettings.Pairs("DotNetNuke.Tabs");
 
         public static List<TabInfo> GetPortalTabs(int portalId, int excludeTabId, bool includeNoneSpecified, bool includeHidden)
         {
             return Tabs
-                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(entry => entry.Split(new[] { '=' }, 2))
-                .Select(pair => new TabInfo { TabID = int.Parse(pair[0].Trim()), TabName = pair[1].Trim(), PortalID = portalId })
+                .Select(pair => new TabInfo { TabID = int.Parse(pair.Key), TabName = pair.Value, PortalID = portalId })
                 .Where(tab => tab.TabID != excludeTabId)
                 .ToList();
         }
@@ -51,20 +62,18 @@ namespace DotNetNuke.Entities.Users
 
     public class UserController
     {
-        private static readonly string Users = ConfigurationManager.AppSettings["DotNetNuke.Users"] ?? "";
+        private static readonly KeyValuePair<string, string>[] Users = DotNetNuke.Entities.Tabs.HostSettings.Pairs("DotNetNuke.Users");
 
         /// <summary>The configured user of that name, or null.</summary>
         public static UserInfo GetUserByName(int portalId, string username)
         {
             return Users
-                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(entry => entry.Split(new[] { '=' }, 2))
-                .Where(pair => string.Equals(pair[0].Trim(), username, StringComparison.OrdinalIgnoreCase))
+                .Where(pair => string.Equals(pair.Key, username, StringComparison.OrdinalIgnoreCase))
                 .Select(pair => new UserInfo
                 {
                     PortalID = portalId,
-                    Username = pair[0].Trim(),
-                    Roles = pair[1].Split(',').Select(r => r.Trim()).ToArray()
+                    Username = pair.Key,
+                    Roles = pair.Value.Split(',').Select(r => r.Trim()).ToArray()
                 })
                 .FirstOrDefault();
         }
