@@ -11,14 +11,17 @@ namespace GalmeZa.BLL
     /// </summary>
     public class CookieConsentModuleBase : PortalModuleBase
     {
+        private GDPRCookieConsentPortalSetting _cookieModuleSettings;
+
         /// <summary>
-        /// The portal's settings, or null until they are first saved. Read anew on each call.
+        /// The portal's settings, or null until they are first saved. Read once per control; while
+        /// there are none, each call looks again, so settings saved during the request are seen.
         /// </summary>
         public GDPRCookieConsentPortalSetting CookieModuleSettings
         {
             get
             {
-                return GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == this.PortalId);
+                return _cookieModuleSettings ?? (_cookieModuleSettings = GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == this.PortalId));
             }
         }
 
