@@ -59,9 +59,7 @@ namespace GalmeZa.External.SubSonic.Linq.Structure
 
         public IQueryable CreateQuery(Expression expression)
         {
-            var elementType = expression.Type.GetInterfaces().Concat(new[] { expression.Type })
-                .First(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IEnumerable<>)).GetGenericArguments()[0];
-            return (IQueryable)Activator.CreateInstance(typeof(Query<>).MakeGenericType(elementType), this, expression);
+            return (IQueryable)Activator.CreateInstance(typeof(Query<>).MakeGenericType(ElementType(expression.Type)), this, expression);
         }
 
         public TResult Execute<TResult>(Expression expression)
@@ -73,12 +71,15 @@ namespace GalmeZa.External.SubSonic.Linq.Structure
         {
             var rewritten = new TableLoader().Visit(expression);
             if (typeof(IQueryable).IsAssignableFrom(rewritten.Type))
-            {
-                var elementType = rewritten.Type.GetInterfaces().Concat(new[] { rewritten.Type })
-                    .First(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IQueryable<>)).GetGenericArguments()[0];
-                return Activator.CreateInstance(typeof(EnumerableQuery<>).MakeGenericType(elementType), rewritten);
-            }
+                return Activator.CreateInstance(typeof(EnumerableQuery<>).MakeGenericType(ElementType(rewritten.Type)), rewritten);
             return ((IQueryProvider)new EnumerableQuery<object>(Enumerable.Empty<object>())).Execute(rewritten);
+        }
+
+        /// <summary>T of a sequence type: IQueryable&lt;T&gt;, Query&lt;T&gt; and the like.</summary>
+        private static Type ElementType(Type sequenceType)
+        {
+            return sequenceType.GetInterfaces().Concat(new[] { sequenceType })
+                .First(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IEnumerable<>)).GetGenericArguments()[0];
         }
 
         /// <summary>All rows of the table of type T, each loaded into a new T.</summary>

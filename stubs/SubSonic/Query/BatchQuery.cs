@@ -11,13 +11,11 @@ namespace GalmeZa.External.SubSonic.Query
     public class BatchQuery
     {
         private readonly IDataProvider _provider;
-        private readonly DbQueryProvider _queryProvider;
         private readonly List<object> _queue = new List<object>();
 
         public BatchQuery(IDataProvider provider, DbQueryProvider queryProvider)
         {
             _provider = provider;
-            _queryProvider = queryProvider;
         }
 
         public void Queue(ISqlQuery query)
