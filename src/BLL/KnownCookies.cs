@@ -35,8 +35,7 @@ namespace GalmeZa.BLL
         /// </summary>
         public static bool TryGet(string cookieName, out string suggestedName, out CookieTypeEnum suggestedType)
         {
-            var known = Cookies.FirstOrDefault(c => c.Item1 == cookieName)
-                ?? Cookies.FirstOrDefault(c => CookieCleaner.Matches(new[] { c.Item1 }, cookieName));
+            var known = Cookies.FirstOrDefault(c => CookieCleaner.Matches(new[] { c.Item1 }, cookieName));
             suggestedName = known == null ? cookieName : known.Item1;
             suggestedType = known == null ? CookieTypeEnum.StrictlyNecessary : known.Item2;
             return known != null;
