@@ -86,7 +86,9 @@ namespace GalmeZa
             {
                 throw new Exception("Not authorized!");
             }
-            var existing = GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId);
+            // Only a cookie of the caller's own portal is found
+            var setting = GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == portalId);
+            var existing = setting == null ? null : GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId && x.PortalSettingId == setting.PortalSettingId);
             if (existing == null)
             {
                 return "Cookie does not exist";
@@ -107,7 +109,12 @@ namespace GalmeZa
             {
                 return "Please enter a name for the cookie";
             }
-            var existing = GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId);
+            var setting = GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == portalId);
+            if (setting == null)
+            {
+                return "Please complete the module settings first";
+            }
+            var existing = GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId && x.PortalSettingId == setting.PortalSettingId);
             if (existing == null)
             {
 
@@ -115,8 +122,7 @@ namespace GalmeZa
             }
             existing.CookieName = cookieName;
             existing.CookieTypeId = cookieTypeId;
-            existing.PortalSettingId =
-                GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == portalId).PortalSettingId;
+            existing.PortalSettingId = setting.PortalSettingId;
             existing.Save();
             DataCache.ClearCache($"NDA_Cookie_Consent_{existing.PortalSettingId}");
             return "";

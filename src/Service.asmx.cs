@@ -99,7 +99,10 @@ namespace GalmeZa
                 throw new Exception("Not authorized!");
             }
 
-            GDPRCookieConsentPortalCookie cookie = GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId);
+            // Only a cookie of the caller's own portal is found, so an id from another portal does
+            // not exist here.
+            GDPRCookieConsentPortalSetting ps = GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == portalId);
+            GDPRCookieConsentPortalCookie cookie = ps == null ? null : GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId && x.PortalSettingId == ps.PortalSettingId);
             if (cookie == null)
                 return "Cookie does not exist";
             else
@@ -128,17 +131,19 @@ namespace GalmeZa
                 return "The cookie name is not valid. Use letters, numbers and - _ . only; a * is only allowed at the end as a wildcard.";
             else
             {
-                GDPRCookieConsentPortalCookie cookie = GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId);
-                // An id with no matching record (for example 0) creates a new cookie, so this
-                // method both inserts and updates.
+                GDPRCookieConsentPortalSetting ps = GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == portalId);
+                if (ps == null)
+                    return "Please complete the module settings first";
+                GDPRCookieConsentPortalCookie cookie = GDPRCookieConsentPortalCookie.SingleOrDefault(x => x.CookieId == cookieId && x.PortalSettingId == ps.PortalSettingId);
+                // An id with no matching record in the caller's portal (for example 0, or another
+                // portal's cookie) creates a new cookie, so this method both inserts and updates.
                 if (cookie == null)
                 {
                     cookie = new GDPRCookieConsentPortalCookie();
                 }
                 cookie.CookieName = cookieName;
                 cookie.CookieTypeId = cookieTypeId;
-                // A settings row for the portal must already exist here.
-                cookie.PortalSettingId = GDPRCookieConsentPortalSetting.SingleOrDefault(x => x.PortalId == portalId).PortalSettingId;
+                cookie.PortalSettingId = ps.PortalSettingId;
                 cookie.Save();
                 // Clear portal cache
                 DotNetNuke.Common.Utilities.DataCache.ClearCache(String.Format("NDA_Cookie_Consent_{0}", cookie.PortalSettingId));

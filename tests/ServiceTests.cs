@@ -32,6 +32,23 @@ namespace GalmeZa.Tests
         }
 
         [Fact]
+        public void AnotherPortalsCookieIsNeitherChangedNorDeleted()
+        {
+            var owner = SaveSettings(0);
+            SaveSettings(1);
+            Request("admin");
+            var ga = service.LoadCookies(0).Single(c => c.CookieName == "_ga");
+
+            Assert.Equal("Cookie does not exist", service.DeleteCookie(1, ga.CookieId));
+            Assert.Equal("", service.SaveCookie(1, ga.CookieId, "renamed", (int)CookieTypeEnum.Targeting));
+
+            var kept = GDPRCookieConsentPortalCookie.SingleOrDefault(c => c.CookieId == ga.CookieId);
+            Assert.Equal("_ga", kept.CookieName);
+            Assert.Equal(owner.PortalSettingId, kept.PortalSettingId);
+            Assert.Contains(service.LoadCookies(1), c => c.CookieName == "renamed");
+        }
+
+        [Fact]
         public void OnlyAdministratorsMayManageCookies()
         {
             SaveSettings(0);
@@ -50,8 +67,9 @@ namespace GalmeZa.Tests
         [Fact]
         public void SaveCookieRefusesEmptyAndInvalidNames()
         {
-            SaveSettings(0);
             Request("admin");
+            Assert.Equal("Please complete the module settings first", service.SaveCookie(0, 0, "tracker", 1));
+            SaveSettings(0);
 
             Assert.Equal("Please enter a name for the cookie", service.SaveCookie(0, 0, "", 1));
             Assert.StartsWith("The cookie name is not valid.", service.SaveCookie(0, 0, "my cookie", 1));
