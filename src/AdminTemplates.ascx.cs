@@ -73,6 +73,9 @@ namespace GalmeZa
                     {
                         var filename = Path.GetFileName(ddlSelectedFile.SelectedValue);
                         var newPath = this.ddlSelectedFile.SelectedValue.Replace(filename, "(copy) " + filename);
+                        // A file duplicated again gets one more "(copy) " rather than failing on the earlier copy
+                        while (File.Exists(newPath))
+                            newPath = Path.Combine(Path.GetDirectoryName(newPath), "(copy) " + Path.GetFileName(newPath));
                         File.Copy(this.ddlSelectedFile.SelectedValue, newPath);
                         LoadFiles();
                         this.pnlComplete.Visible = true;

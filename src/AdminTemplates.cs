@@ -80,6 +80,9 @@ namespace GalmeZa
                 case "duplicate":
                     var fileName = Path.GetFileName(ddlSelectedFile.SelectedValue);
                     var newFilePath = ddlSelectedFile.SelectedValue.Replace(fileName, "(copy) " + fileName);
+                    // A file duplicated again gets one more "(copy) " rather than failing on the earlier copy
+                    while (File.Exists(newFilePath))
+                        newFilePath = Path.Combine(Path.GetDirectoryName(newFilePath), "(copy) " + Path.GetFileName(newFilePath));
                     File.Copy(ddlSelectedFile.SelectedValue, newFilePath);
                     LoadFiles();
                     pnlComplete.Visible = true;

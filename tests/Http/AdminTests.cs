@@ -109,8 +109,15 @@ namespace GalmeZa.Tests.Http
                 Assert.Contains("The file has been duplicated.", duplicated);
                 Assert.Equal("<div class=\"edited\">@Model.CookieName</div>", File.ReadAllText(Path.Combine(templates, "(copy) Default.cshtml")));
                 Assert.Matches("<option selected=\"selected\" value=\"[^\"]*\\(copy\\) Default.cshtml\">", duplicated);
+                var again = admin.Submit(url, duplicated, new Dictionary<string, string>
+                {
+                    { "module1$AdminTemplates$ddlSelectedFile", Regex.Match(duplicated, "value=\"([^\"]*/Default.cshtml)\"").Groups[1].Value },
+                    { "__EVENTTARGET", "module1$AdminTemplates$lnkDuplicate" },
+                });
+                Assert.Contains("The file has been duplicated.", again);
+                Assert.True(File.Exists(Path.Combine(templates, "(copy) (copy) Default.cshtml")));
 
-                var styles = admin.Submit(url, duplicated, new Dictionary<string, string>
+                var styles = admin.Submit(url, again, new Dictionary<string, string>
                 {
                     { "module1$AdminTemplates$ddlFileType", "CSS" },
                     { "__EVENTTARGET", "module1$AdminTemplates$ddlFileType" },
