@@ -139,6 +139,11 @@ namespace GalmeZa
 
                 }
             }
+            else if (ViewState["GATrackingCode"] != null)
+            {
+                // The script is a dynamic control, which a postback does not restore
+                OutPutGAScript();
+            }
 
 
 
@@ -178,6 +183,7 @@ namespace GalmeZa
                         CookieModuleSettings.GoogleAnalyticCode)
             };
             pnlGATrackingCode.Controls.Add(lt);
+            ViewState["GATrackingCode"] = true;
         }
 
         #endregion

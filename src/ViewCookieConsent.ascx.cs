@@ -105,6 +105,11 @@ namespace GalmeZa
                 }
 
             }
+            else if (ViewState["GATrackingCode"] != null)
+            {
+                // The script is a dynamic control, which a postback does not restore
+                OutPutGAScript();
+            }
 
             // Runs on postbacks too. The CSS panel is emptied when settings are incomplete or
             // Bootstrap loading is turned off.
@@ -121,6 +126,7 @@ namespace GalmeZa
             // The setting is treated as the script body and wrapped in a script element.
             litGACode.Text = String.Format("<script>{0}</script>", this.CookieModuleSettings.GoogleAnalyticCode);
             pnlGATrackingCode.Controls.Add(litGACode);
+            ViewState["GATrackingCode"] = true;
         }
 
         public bool SkinObject { get; set; }

@@ -77,9 +77,13 @@ namespace GalmeZa.Tests.Http
 
                 Assert.DoesNotContain(code, visitor.Get(View));
                 visitor.Cookies["GalmeZa_portal_0"] = "0,1";
-                Assert.DoesNotContain(code, visitor.Get(View));
+                var refused = visitor.Get(View);
+                Assert.DoesNotContain(code, refused);
+                Assert.DoesNotContain(code, visitor.Submit(View, refused, new Dictionary<string, string>()));
                 visitor.Cookies["GalmeZa_portal_0"] = "0,2";
-                Assert.Contains(code, visitor.Get(View));
+                var consented = visitor.Get(View);
+                Assert.Contains(code, consented);
+                Assert.Contains(code, visitor.Submit(View, consented, new Dictionary<string, string>()));
 
                 host.SaveSettings(new Dictionary<string, string> { { "chkAutoAcceptCookies", "on" } });
                 Assert.Contains(code, host.As(null).Get(View));
