@@ -1,4 +1,5 @@
 using System.Linq;
+using GalmeZa.BLL.License;
 using GalmeZa.Data;
 using Xunit;
 
@@ -31,6 +32,20 @@ namespace GalmeZa.Tests
             Assert.True(again.AutoAcceptCookiesByDefault);
             Assert.Equal("Changed", again.Message);
             Assert.Single(GDPRCookieConsentPortalSetting.All().ToList());
+        }
+
+        [Fact]
+        public void RecordReadThroughAConnectionStringIsUpdatedNotCopied()
+        {
+            Assert.Equal("", new GDPRCookieConsentLicenseTable(SiteSqlServerDB.DefaultDataProvider).SchemaName);
+            var license = new GDPRCookieConsentLicense { LicenseType = (int)LicenseManager.LicenseType.Portal, SerialNumber = "S-1" };
+            license.GenerateLicenseAuthenticator();
+
+            var read = GDPRCookieConsentLicense.SingleOrDefault(l => l.Id == license.Id, SiteSqlServerDB.DefaultDataProvider.ConnectionString, "Mono.Data.Sqlite");
+            read.Version = 2;
+            read.Save();
+
+            Assert.Equal(2, GDPRCookieConsentLicense.All().ToList().Single().Version);
         }
 
         [Fact]

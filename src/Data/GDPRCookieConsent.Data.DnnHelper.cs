@@ -35,6 +35,7 @@ namespace GalmeZa.Data
                 {
                     ownerName += ".";
                 }
+                _schemaName = ownerName;
             }
             return _schemaName;
         }

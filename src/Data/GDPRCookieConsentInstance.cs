@@ -180,6 +180,8 @@ namespace GalmeZa.Data
             GDPRCookieConsentInstance single = null;
             if(results.Count() > 0){
                 single = results.ToList()[0];
+                single.SetIsLoaded(true);
+                single.SetIsNew(false);
             }
             return single;
         }
@@ -262,7 +264,7 @@ namespace GalmeZa.Data
         /// </summary>
         public override bool Equals(object obj)
         {
-            if(obj.GetType() == typeof(GDPRCookieConsentInstance))
+            if(obj != null && obj.GetType() == typeof(GDPRCookieConsentInstance))
                 return object.Equals(((GDPRCookieConsentInstance)obj).KeyValue(), this.KeyValue());
 
             return base.Equals(obj);
@@ -492,9 +494,11 @@ namespace GalmeZa.Data
             }
             catch
             {
-                // The loaded flag is reset before rethrowing. Because the exception leaves the
-                // method, the reader is not disposed on this path even when closeReader is true.
+                // The loaded flag is reset, and the reader disposed when closeReader is true, before
+                // rethrowing.
                 SetIsLoaded(false);
+                if(closeReader)
+                    rdr.Dispose();
                 throw;
             }
         }

@@ -191,6 +191,8 @@ namespace GalmeZa.Data
             if (results.Count() > 0)
             {
                 single = results.ToList()[0];
+                single.SetIsLoaded(true);
+                single.SetIsNew(false);
             }
             return single;
         }
@@ -269,7 +271,7 @@ namespace GalmeZa.Data
 
         public override bool Equals(object obj)
         {
-            if(obj.GetType() == typeof(GDPRCookieConsentLicense))
+            if(obj != null && obj.GetType() == typeof(GDPRCookieConsentLicense))
             {
                 return object.Equals(((GDPRCookieConsentLicense)obj).KeyValue(), this.KeyValue());
             }
@@ -552,6 +554,8 @@ namespace GalmeZa.Data
                     SetIsLoaded(true);
                 } catch {
                     SetIsLoaded(false);
+                    if(closeReader)
+                        rdr.Dispose();
                     throw;
                 }
             }

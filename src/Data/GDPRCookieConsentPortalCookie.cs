@@ -147,6 +147,8 @@ namespace GalmeZa.Data
             GDPRCookieConsentPortalCookie single = null;
             if (results.Count() > 0) {
                 single = results.ToList()[0];
+                single.SetIsLoaded(true);
+                single.SetIsNew(false);
             }
             return single;
         }
@@ -299,7 +301,7 @@ namespace GalmeZa.Data
 		}
 
         public override bool Equals(object obj) {
-            if(obj.GetType() == typeof(GDPRCookieConsentPortalCookie)) {
+            if(obj != null && obj.GetType() == typeof(GDPRCookieConsentPortalCookie)) {
                 return ((GDPRCookieConsentPortalCookie)obj).KeyValue().Equals(KeyValue());
             }
             return base.Equals(obj);
@@ -377,6 +379,8 @@ namespace GalmeZa.Data
                     SetIsLoaded(true);
                 } catch {
                     SetIsLoaded(false);
+                    if(closeReader)
+                        rdr.Dispose();
                     throw;
                 }
             } else {

@@ -191,6 +191,8 @@ namespace GalmeZa.Data
             GDPRCookieConsentPortalSetting single = null;
             if(results.Count() > 0) {
                 single = results.ToList<GDPRCookieConsentPortalSetting>()[0];
+                single.SetIsLoaded(true);
+                single.SetIsNew(false);
             }
             return single;
 		}
@@ -787,6 +789,8 @@ namespace GalmeZa.Data
                     // A mapping failure leaves the object marked as not loaded before the
                     // exception is rethrown.
                     SetIsLoaded(false);
+                    if(closeReader)
+                        rdr.Dispose();
                     throw;
                 }
             }else

@@ -216,6 +216,8 @@ namespace GalmeZa.Data{
             if (results.Count() > 0)
             {
                 single = results.ToList()[0];
+                single.SetIsLoaded(true);
+                single.SetIsNew(false);
             }
             return single;
         }
@@ -740,6 +742,8 @@ namespace GalmeZa.Data{
                     SetIsLoaded(true);
 				} catch {
                     SetIsLoaded(false);
+					if(closeReader)
+						rdr.Dispose();
 					throw;
 				}
 			} else {
@@ -782,7 +786,7 @@ namespace GalmeZa.Data{
           // Records of this type are equal when their keys are equal, so two unsaved records with
           // key 0 compare equal. GetHashCode also returns the key, which keeps it consistent with
           // Equals.
-          if(obj.GetType() == typeof(GDPRCookieConsentPortalSetting))
+          if(obj != null && obj.GetType() == typeof(GDPRCookieConsentPortalSetting))
           {
               GDPRCookieConsentPortalSetting compare = (GDPRCookieConsentPortalSetting)obj;
               return object.Equals(compare.KeyValue(), this.KeyValue());
