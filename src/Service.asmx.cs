@@ -33,8 +33,7 @@ namespace GalmeZa
             // Anonymous requests get null, which callers treat as "not an administrator".
             if (Thread.CurrentPrincipal.Identity.IsAuthenticated)
             {
-                UserInfo dnnUserInfo = UserController.GetUserByName(portalId, Thread.CurrentPrincipal.Identity.Name);
-                return dnnUserInfo;
+                return UserController.GetUserByName(portalId, Thread.CurrentPrincipal.Identity.Name);
             }
             else
                 return null;
@@ -177,8 +176,7 @@ namespace GalmeZa
                 // Expire the portal cookies from the browser
                 CookieCleaner.ExpireRequestCookies(HttpContext.Current, cookieNames);
             }
-            CookieDto[] cooks = cookies.ToArray();
-            return cooks;
+            return cookies.ToArray();
         }
 
         [WebMethod()]
@@ -294,8 +292,7 @@ namespace GalmeZa
                     });
                 }
             }
-            CookieDto[] cooks = cookies.ToArray();
-            return cooks;
+            return cookies.ToArray();
         }
 
     }
