@@ -17,7 +17,7 @@ namespace GalmeZa
 
             if (context.Request.Files.Count > 0)
             {
-                string safeLicenseFileName;
+                string errorMessage;
                 var files = context.Request.Files;
                 var portalId = context.Request.Form["portalId"];
                 for (var i = 0; i < files.Count; i++)
@@ -27,10 +27,10 @@ namespace GalmeZa
                         using (StreamReader reader = new StreamReader(stream))
                         {
                             var xmlLicense = reader.ReadToEnd();
-                            if (LicenseManager.InstallXmlLicense(xmlLicense, out safeLicenseFileName))
+                            if (LicenseManager.InstallXmlLicense(xmlLicense, out errorMessage))
                             {
                                 LicenseManager.AttachLicenseToModule(int.Parse(portalId),
-                                    GDPRCookieConsentLicense.GetFirstAvailableLicense().Id, out safeLicenseFileName);
+                                    GDPRCookieConsentLicense.GetFirstAvailableLicense().Id, out errorMessage);
                             }
                         }
                     }
