@@ -30,8 +30,7 @@ namespace GalmeZa
                 }
 
                 ddlTemplate.Items.Clear();
-                var templates = RazorUtility.GetAllTemplates();
-                ddlTemplate.DataSource = templates;
+                ddlTemplate.DataSource = RazorUtility.GetAllTemplates();
                 ddlTemplate.DataBind();
 
                 this.ddlCookiePolicyPage.Items.Clear();
@@ -40,8 +39,7 @@ namespace GalmeZa
                     Value = "-1",
                     Text = Localization.GetString("lblNone", LocalResourceFile)
                 });
-                var tabs = TabController.GetPortalTabs(PortalId, -1, true, true);
-                foreach (var tab in tabs)
+                foreach (var tab in TabController.GetPortalTabs(PortalId, -1, true, true))
                 {
                     if (tab.IsDeleted || tab.IsSuperTab) continue;
                     this.ddlCookiePolicyPage.Items.Add(new ListItem(tab.IndentedTabName, tab.TabID.ToString()));

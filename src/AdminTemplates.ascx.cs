@@ -32,8 +32,7 @@ namespace GalmeZa
         {
             this.ddlSelectedFile.Items.Clear();
             var path = Path.Combine(HttpContext.Current.Server.MapPath(@"~/DesktopModules/GalmeZa/"), ddlFileType.SelectedItem.Value);
-            var files = Directory.GetFiles(path);
-            foreach (var f in files)
+            foreach (var f in Directory.GetFiles(path))
             {
                 ddlSelectedFile.Items.Add(new ListItem(Path.GetFileName(f), f));
             }

@@ -98,9 +98,7 @@ namespace GalmeZa
                         model.ServicePath = this.ServicePath;
                         model.PortalId = this.PortalId;
 
-                        string cookieConsent = RazorUtility.RenderRazorScript(this.CookieModuleSettings.Template, model);
-
-                        litCookieConsent.Text = cookieConsent;
+                        litCookieConsent.Text = RazorUtility.RenderRazorScript(this.CookieModuleSettings.Template, model);
                     }
                 }
 
